@@ -3,7 +3,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -12,6 +11,8 @@ namespace Bedone3D
 {
     public class Map : Game
     {
+        GraphicsDeviceManager graphics;
+
         /// <summary>
         /// Open cells queued as completing a three-in-a-row; each entry records who would score and
         /// at which placement it was queued. A cell may appear more than once, for the same or
@@ -78,6 +79,7 @@ namespace Bedone3D
         /// </summary>
         public Map()
         {
+            graphics = new GraphicsDeviceManager(this);
             for (int i = 0; i < 25; i++)
                 for (int j = 0; j < 25; j++)
                 {
