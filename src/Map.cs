@@ -12,6 +12,12 @@ namespace Bedone3D
     public class Map : Game
     {
         GraphicsDeviceManager graphics;
+        Cursor cursor;
+        /// <summary>
+        /// The camera, which Cursor.CalculateCursorRay also takes.
+        /// </summary>
+        public Matrix view;
+        public Matrix projection;
 
         /// <summary>
         /// Open cells queued as completing a three-in-a-row; each entry records who would score and
@@ -80,6 +86,9 @@ namespace Bedone3D
         public Map()
         {
             graphics = new GraphicsDeviceManager(this);
+            Content.RootDirectory = "Content";
+            cursor = new Cursor(this);
+            Components.Add(cursor);
             for (int i = 0; i < 25; i++)
                 for (int j = 0; j < 25; j++)
                 {
@@ -88,6 +97,81 @@ namespace Bedone3D
                     inters[i, j] = new Inter(new Vector3((i * 0.5f - 6) * 4.2f, (j * 0.5f - 6) * 4.2f, 0));
                 }
             init();
+        }
+
+        protected override void LoadContent()
+        {
+            mod_room = Content.Load<Model>("room");
+            mod_table = Content.Load<Model>("table");
+            mod_base = Content.Load<Model>("base");
+            mod_insection = Content.Load<Model>("insection");
+            mod_stone = Content.Load<Model>("stone");
+            mod_red = Content.Load<Model>("red");
+            mod_yellow = Content.Load<Model>("yellow");
+            mod_blue = Content.Load<Model>("blue");
+            mod_green = Content.Load<Model>("green");
+            tex_white = Content.Load<Texture2D>("tex_white");
+            tex_red = Content.Load<Texture2D>("tex_red");
+
+            // The board lies on z = 0; the camera looks at its centre from the front and above.
+            view = Matrix.CreateLookAt(new Vector3(0, -40, 45), Vector3.Zero, Vector3.UnitZ);
+            projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.PiOver4,
+                GraphicsDevice.Viewport.AspectRatio, 1.0f, 1000.0f);
+
+            for (int i = 3; i < 22; i++)
+                for (int j = 3; j < 22; j++)
+                {
+                    Inter c = inters[i, j];
+                    c.panel = mod_insection;
+                    c.ptransforms = new Matrix[mod_insection.Bones.Count];
+                    mod_insection.CopyAbsoluteBoneTransformsTo(c.ptransforms);
+                    c.ppos = Matrix.CreateTranslation(c.pos);
+                    // The four stone models share mod_stone's layout.
+                    c.stone = mod_stone;
+                    c.stransforms = new Matrix[mod_stone.Bones.Count];
+                    mod_stone.CopyAbsoluteBoneTransformsTo(c.stransforms);
+                    c.spos = Matrix.CreateTranslation(c.pos);
+                }
+        }
+
+        protected override void Draw(GameTime gameTime)
+        {
+            GraphicsDevice.Clear(Color.Black);
+            // The cursor's SpriteBatch turns depth testing off, so the 3D states are set again.
+            GraphicsDevice.DepthStencilState = DepthStencilState.Default;
+            GraphicsDevice.BlendState = BlendState.Opaque;
+
+            mod_room.Draw(Matrix.Identity, view, projection);
+            mod_table.Draw(Matrix.Identity, view, projection);
+            mod_base.Draw(Matrix.Identity, view, projection);
+            for (int i = 3; i < 22; i++)
+                for (int j = 3; j < 22; j++)
+                {
+                    Inter c = inters[i, j];
+                    DrawModel(c.panel, c.ptransforms, c.ppos, c.p == 9 ? tex_red : tex_white);
+                    // reset leaves stone models in place, so only owned cells show theirs.
+                    if (c.p >= 1 && c.p <= 4)
+                        DrawModel(c.stone, c.stransforms, c.spos, null);
+                }
+
+            // The cursor draws last.
+            base.Draw(gameTime);
+        }
+
+        void DrawModel(Model model, Matrix[] transforms, Matrix world, Texture2D texture)
+        {
+            foreach (ModelMesh mesh in model.Meshes)
+            {
+                foreach (BasicEffect effect in mesh.Effects)
+                {
+                    effect.World = transforms[mesh.ParentBone.Index] * world;
+                    effect.View = view;
+                    effect.Projection = projection;
+                    effect.TextureEnabled = texture != null;
+                    effect.Texture = texture;
+                }
+                mesh.Draw();
+            }
         }
 
         /// <summary>

@@ -27,6 +27,18 @@ namespace Bedone3D.Tests
         }
 
         [Fact]
+        public void Game_LoadsItsContentAndDrawsAFrame()
+        {
+            using (Map m = new Map())
+            {
+                Own(m, 2, 5, 5);
+                m.inters[6, 6].p = 9;
+                m.RunOneFrame();
+                Assert.Same(m.mod_insection, m.inters[21, 21].panel);
+            }
+        }
+
+        [Fact]
         public void InStack_QueuesBothEnds_WhenTheNewStoneEndsALine()
         {
             using (Map m = new Map())
