@@ -13,6 +13,8 @@ namespace Bedone3D
     {
         GraphicsDeviceManager graphics;
         Cursor cursor;
+        MouseState lastMouse;
+        GamePadState lastPad;
         /// <summary>
         /// The camera, which Cursor.CalculateCursorRay also takes.
         /// </summary>
@@ -132,6 +134,36 @@ namespace Bedone3D
                     mod_stone.CopyAbsoluteBoneTransformsTo(c.stransforms);
                     c.spos = Matrix.CreateTranslation(c.pos);
                 }
+        }
+
+        protected override void Update(GameTime gameTime)
+        {
+            MouseState mouse = Mouse.GetState();
+            GamePadState pad = GamePad.GetState(PlayerIndex.One);
+            if (Keyboard.GetState().IsKeyDown(Keys.R) || pad.Buttons.Start == ButtonState.Pressed)
+                reset();
+            if (player == 1)
+            {
+                // Player 1 moves on a press, not on every frame that the button is held.
+                if ((mouse.LeftButton == ButtonState.Pressed && lastMouse.LeftButton == ButtonState.Released)
+                    || (pad.Buttons.A == ButtonState.Pressed && lastPad.Buttons.A == ButtonState.Released))
+                {
+                    int[] pos = CellAt(cursor.CalculateCursorRay(projection, view));
+                    if (pos != null)
+                        SetStone(pos[0], pos[1]);
+                }
+            }
+            else
+                runn();
+            lastMouse = mouse;
+            lastPad = pad;
+
+            string title = "Scores";
+            for (int i = 0; i < 4; i++)
+                title += "  " + (i + 1) + ": " + ((Player)players[i]).score;
+            Window.Title = title;
+
+            base.Update(gameTime);
         }
 
         protected override void Draw(GameTime gameTime)
@@ -318,24 +350,52 @@ namespace Bedone3D
             if (player != 1)
             {
                 int[] pos = AI();
-                inters[pos[0], pos[1]].p = player;
-                // This is never true here, since player is not 1 inside this block.
-                if (player == 1)
-                    inters[pos[0], pos[1]].stone = mod_red;
-                if (player == 2)
-                    inters[pos[0], pos[1]].stone = mod_yellow;
-                if (player == 3)
-                    inters[pos[0], pos[1]].stone = mod_blue;
-                if (player == 4)
-                    inters[pos[0], pos[1]].stone = mod_green;
-                // The score must be counted before InStack, because InStack removes this cell's
-                // queue entries.
-                SetScore(pos[0], pos[1]);
-                InStack(pos[0], pos[1]);
-                // Turns cycle 1→2→3→4→1. Flag then marks cells for the player who moves next.
-                player = (player % 4) + 1;
-                Flag();
+                SetStone(pos[0], pos[1]);
             }
+        }
+
+        /// <summary>
+        /// Gives the open cell (x, y) to the player to move and passes the turn on; both player 1's
+        /// move and runn go through it. An occupied or border cell is left alone, so a full board,
+        /// where AI returns (0, 0), takes no more moves.
+        /// </summary>
+        public void SetStone(int x, int y)
+        {
+            if (inters[x, y].p != 0 && inters[x, y].p != 9)
+                return;
+            inters[x, y].p = player;
+            if (player == 1)
+                inters[x, y].stone = mod_red;
+            if (player == 2)
+                inters[x, y].stone = mod_yellow;
+            if (player == 3)
+                inters[x, y].stone = mod_blue;
+            if (player == 4)
+                inters[x, y].stone = mod_green;
+            // The score must be counted before InStack, because InStack removes this cell's
+            // queue entries.
+            SetScore(x, y);
+            InStack(x, y);
+            // Turns cycle 1→2→3→4→1. Flag then marks cells for the player who moves next.
+            player = (player % 4) + 1;
+            Flag();
+        }
+
+        /// <summary>
+        /// The playable cell whose panel the ray hits on z = 0, or null where it misses the board.
+        /// </summary>
+        public int[] CellAt(Ray ray)
+        {
+            float? d = ray.Intersects(new Plane(Vector3.UnitZ, 0));
+            if (d == null)
+                return null;
+            Vector3 hit = ray.Position + ray.Direction * d.Value;
+            // Panels are 2 units wide, centred on their cell's pos.
+            for (int i = 3; i < 22; i++)
+                for (int j = 3; j < 22; j++)
+                    if (Math.Abs(inters[i, j].pos.X - hit.X) <= 1 && Math.Abs(inters[i, j].pos.Y - hit.Y) <= 1)
+                        return new int[] { i, j };
+            return null;
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using Microsoft.Xna.Framework;
 using Xunit;
 
 // Games in one process must not run side by side.
@@ -128,6 +129,50 @@ namespace Bedone3D.Tests
                 Assert.Equal(0, m.stone_count);
                 foreach (Inter cell in m.inters)
                     Assert.True(cell.p <= 0);
+            }
+        }
+
+        [Fact]
+        public void SetStone_PlaysPlayerOnesMove_ThroughRunnsSteps()
+        {
+            using (Map m = new Map())
+            {
+                m.wait.Add(new Done(2, 0, 9, 9));
+                Own(m, 1, 7, 9, 8, 9);
+                m.SetStone(9, 9);
+                Assert.Equal(1, m.inters[9, 9].p);
+                Assert.Equal(1, Score(m, 2));
+                Assert.Equal(2, m.player);
+                AssertQueued(m, 1, 10, 9, 6, 9);
+                Assert.Equal(9, m.inters[10, 9].p);
+                Assert.Equal(9, m.inters[6, 9].p);
+            }
+        }
+
+        [Fact]
+        public void CellAt_FindsTheCellUnderARay_OrNoneOffTheBoard()
+        {
+            using (Map m = new Map())
+            {
+                Vector3 above = m.inters[5, 17].pos + new Vector3(0, 0, 10);
+                Assert.Equal(new[] { 5, 17 }, m.CellAt(new Ray(above, -Vector3.UnitZ)));
+                Assert.Null(m.CellAt(new Ray(new Vector3(100, 0, 10), -Vector3.UnitZ)));
+            }
+        }
+
+        [Fact]
+        public void FullBoard_EndsTheGameWithoutAMove()
+        {
+            using (Map m = new Map())
+            {
+                for (int i = 3; i < 22; i++)
+                    for (int j = 3; j < 22; j++)
+                        m.inters[i, j].p = 1 + (i + j) % 4;
+                m.player = 2;
+                m.RunOneFrame();
+                Assert.Equal(0, m.stone_count);
+                Assert.Equal(-1, m.inters[0, 0].p);
+                Assert.Equal(2, m.player);
             }
         }
 
