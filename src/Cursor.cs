@@ -89,9 +89,9 @@ namespace Bedone3D
             if (currentGamePadState.DPad.Right == ButtonState.Pressed)
                 direction.X = 1;
 
-            // Normalizing keeps diagonal movement at the same speed. The zero check avoids
-            // normalizing a zero vector.
-            if (direction != Vector2.Zero)
+            // Normalizing keeps diagonal movement at the same speed. Only vectors longer than
+            // one are shortened, so a slight tilt still moves the cursor slowly.
+            if (direction.LengthSquared() > 1)
                 direction.Normalize();
 
             // The mouse sets the base position each frame. Gamepad movement is then applied on top
