@@ -22,7 +22,7 @@ namespace Bedone3D
 
         private Texture2D cursorTexture;
 
-        private Vector2 textureCenter;
+        private Vector2 textureOrigin;
 
         private Vector2 position;
         #endregion
@@ -48,7 +48,7 @@ namespace Bedone3D
             cursorTexture = Game.Content.Load<Texture2D>("cursor1");
 
             // The top-left corner of the texture is the hotspot.
-            textureCenter = new Vector2(0, 0);
+            textureOrigin = new Vector2(0, 0);
             
             spriteBatch = new SpriteBatch(GraphicsDevice);
 
@@ -60,7 +60,7 @@ namespace Bedone3D
             spriteBatch.Begin();
 
             spriteBatch.Draw(cursorTexture, Position, null, Color.White, 
-                0.0f, textureCenter, 1.0f, SpriteEffects.None, 0.0f);
+                0.0f, textureOrigin, 1.0f, SpriteEffects.None, 0.0f);
 
             spriteBatch.End();
 
