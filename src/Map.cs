@@ -247,7 +247,7 @@ namespace Bedone3D
                     c--;
                 }
                 else
-                j++;
+                    j++;
             }
             // The new stone plus two of the player's stones to its left form a line of three. Each
             // open end (0 or flagged 9) becomes a cell that completes it.
@@ -662,16 +662,13 @@ namespace Bedone3D
         /// </summary>
         public void SetScore(int i, int j)
         {
-            
+            foreach (Done a in wait)
             {
-                foreach (Done a in wait)
+                if (a.x == i && a.y == j && a.player != player)
                 {
-                    if (a.x == i && a.y == j && a.player != player)
-                    {
-                        // Player numbers start at 1, but the list index starts at 0.
-                        Player p = (Player)players[a.player - 1];
-                        p.score++;
-                    }
+                    // Player numbers start at 1, but the list index starts at 0.
+                    Player p = (Player)players[a.player - 1];
+                    p.score++;
                 }
             }
         }
